@@ -8,6 +8,15 @@ using System.IO;
 
 namespace Registro_de_movimiento_LPT_01
 {
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.Run(new Form2());
+        }
+    }
+
     public class Form2 : Form
     {
         DateTime hora;
