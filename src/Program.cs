@@ -87,7 +87,14 @@ namespace Registro_de_movimiento_LPT_01
 
         private void btnArchivo_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start("Movimientos.csv");
+            try
+            {
+                System.Diagnostics.Process.Start("Movimientos.csv");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Exception: " + ex.Message);
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -22,6 +22,29 @@ public class Form2Tests
     }
 
     [Fact]
+    public void OpeningTheLogBeforeAnyDetectionShowsAMessageInsteadOfCrashing()
+    {
+        File.Delete("Movimientos.csv");
+        int closed = 0;
+
+        using (var form = new Form2())
+        using (var closer = new Timer { Interval = 100 })
+        {
+            // The message box runs its own modal loop; this timer ticks in it and closes the box.
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms)
+                    if (box != form) { box.Close(); closed++; return; }
+            };
+            form.Show();
+            closer.Start();
+            ((Button)form.Controls["btnArchivo"]).PerformClick();
+        }
+
+        Assert.Equal(1, closed);
+    }
+
+    [Fact]
     public void LogsOneLinePerArmedDetection()
     {
         string port = Path.GetFullPath("lpt");
