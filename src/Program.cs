@@ -47,42 +47,38 @@ namespace Registro_de_movimiento_LPT_01
             hora = DateTime.Now;
             lblHora.Text = hora.ToString("HH:mm:ss");
 
-            
-                // 0x379 is the status register of the first parallel port.
-                puerto = ControlPort.Input(0x379);
+            // 0x379 is the status register of the first parallel port.
+            puerto = ControlPort.Input(0x379);
 
-                // Logs only when armed and the reading is 0x3E, then disarms, so a held reading
-                // gives one line and one sound instead of one per 250 ms tick.
-                if (estado == true && puerto == 0x3E)
+            // Logs only when armed and the reading is 0x3E, then disarms, so a held reading
+            // gives one line and one sound instead of one per 250 ms tick.
+            if (estado == true && puerto == 0x3E)
+            {
+                try
                 {
-                FileStream fs;
-                StreamWriter sw;
-                    try
-                    {
-                        // Relative path, resolved against the current working directory. The
-                        // button opens this same file.
-                        fs = new FileStream("Movimientos.csv", FileMode.Append, FileAccess.Write, FileShare.Write);
-                        sw = new StreamWriter(fs);
+                    // Relative path, resolved against the current working directory. The
+                    // button opens this same file.
+                    FileStream fs = new FileStream("Movimientos.csv", FileMode.Append, FileAccess.Write, FileShare.Write);
+                    StreamWriter sw = new StreamWriter(fs);
 
-                        sw.WriteLine("PIR 1," + hora.ToString("dd/MM/yy") + "," + hora.ToString("HH:mm:ss"));
+                    sw.WriteLine("PIR 1," + hora.ToString("dd/MM/yy") + "," + hora.ToString("HH:mm:ss"));
 
-                        sw.Close();
-                    }
-                    catch (Exception ex)
-                    {
-                        MessageBox.Show("Exception: " + ex.Message);
-                    }
-                    // Runs even when the write above failed, so the alert still sounds.
-                    puerta = new System.Media.SoundPlayer("deteccion.wav");
-                    puerta.Play();
-                    estado = false;
+                    sw.Close();
                 }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Exception: " + ex.Message);
+                }
+                // Runs even when the write above failed, so the alert still sounds.
+                puerta = new System.Media.SoundPlayer("deteccion.wav");
+                puerta.Play();
+                estado = false;
+            }
 
-                // Re-arms only once the reading returns to 0x7E. Any other value leaves the state
-                // unchanged.
-                if (estado == false && puerto == 0x7E)
-                    estado = true;
-            
+            // Re-arms only once the reading returns to 0x7E. Any other value leaves the state
+            // unchanged.
+            if (estado == false && puerto == 0x7E)
+                estado = true;
         }
 
         private void btnArchivo_Click(object sender, EventArgs e)
